@@ -29,12 +29,15 @@ namespace MyCacheServiceLib
         {
             Key = BuildKeyForLock(Key);
 
-            if (cacheManager.Contains(Key))
-                return false;
-            else
+            lock (cacheManager)
             {
-                cacheManager.Add(Key, Key);
-                return true;
+                if (cacheManager.Contains(Key))
+                    return false;
+                else
+                {
+                    cacheManager.Add(Key, Key);
+                    return true;
+                }
             }
         }
 
